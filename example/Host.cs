@@ -30,7 +30,7 @@ public static class Host
         {
             if (line.Trim() == "") continue;
             Execute(line.Trim());
-            Engine.Frame();
+            if (Engine.Frame()) Engine.Frame();
         }
     }
 

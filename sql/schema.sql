@@ -1,4 +1,4 @@
--- Tables of every database (main 小農日記, image and recording ones); runs on SQL Server and SQLite.
+-- Tables of every database (the main one, the image and the recording ones); runs on SQL Server and SQLite.
 CREATE TABLE 使用者資料表 (
     使用者UID NVARCHAR(128),
     建立日期 NVARCHAR(64),
@@ -49,9 +49,9 @@ CREATE TABLE 版本號管理 (
     安卓系統版本號 NVARCHAR(20),
     安卓送審版本號 NVARCHAR(20)
 );
-INSERT INTO 版本號管理 (安卓系統版本號, 安卓送審版本號) VALUES ('1.0.0', '1.0.0');
-INSERT INTO 網頁讀取 (名稱, 網址) VALUES ('協會', 'https://example.com/協會');
-INSERT INTO 網頁讀取 (名稱, 網址) VALUES ('行動', 'https://example.com/行動');
-INSERT INTO 網頁讀取 (名稱, 網址) VALUES ('分解菌', 'https://example.com/分解菌');
-INSERT INTO 資料庫控制表 (資料庫名稱, 資料庫鎖定) VALUES ('小農日記圖片01', 0);
-INSERT INTO 資料庫控制表 (資料庫名稱, 資料庫鎖定) VALUES ('小農日記錄音01', 0);
+INSERT INTO 版本號管理 (安卓系統版本號, 安卓送審版本號) VALUES (N'1.0.0', N'1.0.0');
+INSERT INTO 網頁讀取 (名稱, 網址) VALUES (N'協會', N'https://example.com/協會');
+INSERT INTO 網頁讀取 (名稱, 網址) VALUES (N'行動', N'https://example.com/行動');
+INSERT INTO 網頁讀取 (名稱, 網址) VALUES (N'分解菌', N'https://example.com/分解菌');
+INSERT INTO 資料庫控制表 (資料庫名稱, 資料庫鎖定) VALUES (N'圖片資料庫01', 0);
+INSERT INTO 資料庫控制表 (資料庫名稱, 資料庫鎖定) VALUES (N'錄音資料庫01', 0);

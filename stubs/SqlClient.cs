@@ -40,7 +40,7 @@ namespace System.Data.SqlClient
                 Db.Open();
                 if (!fresh) return;
                 using var c = Db.CreateCommand();
-                c.CommandText = "PRAGMA journal_mode=WAL;" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "schema.sql"));
+                c.CommandText = "PRAGMA journal_mode=WAL;" + SqlCommand.ToSqlite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "schema.sql")));
                 c.ExecuteNonQuery();
             }
             catch (SqliteException e)
@@ -78,7 +78,7 @@ namespace System.Data.SqlClient
         public SqlParameterCollection Parameters { get; } = new SqlParameterCollection();
 
         // T-SQL forms the app sends: TOP (n) -> LIMIT n, N'..' -> '..', string + -> ||.
-        static string ToSqlite(string sql)
+        internal static string ToSqlite(string sql)
         {
             var top = Regex.Match(sql, @"\bTOP\s*\((\d+)\)");
             if (top.Success) sql = sql.Remove(top.Index, top.Length) + " LIMIT " + top.Groups[1].Value;

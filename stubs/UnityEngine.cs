@@ -162,7 +162,7 @@ namespace UnityEngine
             for (float end = time + seconds; time < end - 1e-4f;) Frame();
         }
 
-        public static void Frame()
+        public static bool Frame()
         {
             var live = All(true).SelectMany(g => g.components.OfType<Behaviour>()).Where(b => b.enabled).ToList();
             foreach (var b in live.Where(b => !b.started)) { b.started = true; Call(b, "Start"); }
@@ -184,7 +184,10 @@ namespace UnityEngine
             doomed.Clear();
             time += deltaTime;
             frameCount++;
-            if (sceneToLoad is int s) { sceneToLoad = null; Load(s); }
+            if (sceneToLoad is not int s) return false;
+            sceneToLoad = null;
+            Load(s);
+            return true;
         }
 
         internal static void LoadScene(int index) => sceneToLoad = index;
