@@ -30,7 +30,7 @@ public static class Host
         {
             if (line.Trim() == "") continue;
             Execute(line.Trim());
-            if (Engine.Frame()) Engine.Frame();
+            if (Engine.Frame()) Engine.Run(0.1f);
         }
     }
 

@@ -129,6 +129,7 @@ namespace UnityEngine
         static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
         static List<Component> pendingAwake;
         static int? sceneToLoad;
+        static bool framing;
         public static float deltaTime = 1f / 30f;
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
@@ -164,6 +165,7 @@ namespace UnityEngine
 
         public static bool Frame()
         {
+            framing = true;
             var live = All(true).SelectMany(g => g.components.OfType<Behaviour>()).Where(b => b.enabled).ToList();
             foreach (var b in live.Where(b => !b.started)) { b.started = true; Call(b, "Start"); }
             foreach (var b in live) if (!b.destroyed) Call(b, "Update");
@@ -184,6 +186,7 @@ namespace UnityEngine
             doomed.Clear();
             time += deltaTime;
             frameCount++;
+            framing = false;
             if (sceneToLoad is not int s) return false;
             sceneToLoad = null;
             Load(s);
@@ -210,7 +213,7 @@ namespace UnityEngine
             }
             if (!more) { r.handle.done = true; routines.Remove(r); return; }
             r.wait = r.it.Current;
-            r.frame = frameCount;
+            r.frame = framing ? frameCount : frameCount - 1;
             if (r.wait is WaitForSeconds w) r.due = time + w.seconds;
         }
 
@@ -383,7 +386,8 @@ namespace UnityEngine
     // The phone's speaker: time advances with game time while it plays, and it stops at the clip's end.
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
+        AudioClip current;
+        public AudioClip clip { get => current; set { current = value; Stop(); } }
         public bool isPlaying { get; private set; }
         public float time { get; set; }
         public void Play() => isPlaying = clip != null;
