@@ -121,6 +121,14 @@ namespace UnityEngine
 
     public static class Engine
     {
+        // Like Unity's, the main thread's context: awaits resume, and async void methods' exceptions are logged, in a frame.
+        class MainThread : System.Threading.SynchronizationContext
+        {
+            internal readonly Queue<(System.Threading.SendOrPostCallback, object)> posted = new Queue<(System.Threading.SendOrPostCallback, object)>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { lock (posted) posted.Enqueue((d, state)); }
+        }
+        static readonly MainThread context = new MainThread();
+
         class Routine { public MonoBehaviour owner; public IEnumerator it; public object wait; public float due; public int frame; public Coroutine handle; }
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -139,6 +147,7 @@ namespace UnityEngine
 
         public static void Load(int index)
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             foreach (var go in roots.ToList()) DestroyNow(go);
             roots.Clear();
             routines.Clear();
@@ -169,6 +178,12 @@ namespace UnityEngine
             var live = All(true).SelectMany(g => g.components.OfType<Behaviour>()).Where(b => b.enabled).ToList();
             foreach (var b in live.Where(b => !b.started)) { b.started = true; Call(b, "Start"); }
             foreach (var b in live) if (!b.destroyed) Call(b, "Update");
+            while (true)
+            {
+                (System.Threading.SendOrPostCallback d, object state) next;
+                lock (context.posted) { if (context.posted.Count == 0) break; next = context.posted.Dequeue(); }
+                try { next.d(next.state); } catch (Exception e) { Debug.LogException(e); }
+            }
             foreach (var r in routines.ToList())
             {
                 bool ready = r.wait switch
