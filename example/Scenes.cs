@@ -25,10 +25,8 @@ public static class Scenes
         var script = canvas.AddComponent<login>();
         canvas.AddComponent<FirebaseManager>();
         canvas.AddComponent<CanvasScaler>();
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
         script.buttonPrefab1 = PostPrefab();
-        script.buttonPrefab1.transform.SetParent(prefabs.transform);
+        Engine.Detach(script.buttonPrefab1);
         Fill(script);
         Get<GameObject>(script, "錯誤訊息2_lb").AddComponent<TextMeshProUGUI>();
         var posts = Get<GameObject>(script, "貼文面");

@@ -145,6 +145,9 @@ namespace UnityEngine
 
         public static void Register(int index, Action build) => scenes[index] = build;
 
+        // Keeps a root object out of the scene, as a prefab asset is: not updated, shown or found, only cloned.
+        public static void Detach(GameObject prefab) => roots.Remove(prefab);
+
         public static void Load(int index)
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(context);
