@@ -111,8 +111,13 @@ public static class Scenes
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform);
-        if (typeof(T) == typeof(Button)) go.AddComponent<Image>();
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
+        return (T)Attach(go, typeof(T));
+    }
+
+    static Component Attach(GameObject go, Type type)
+    {
+        if (type == typeof(Button)) go.AddComponent<Image>();
+        return go.GetComponent(type) ?? go.AddComponent(type);
     }
 
     static void Fill(MonoBehaviour script)
@@ -136,10 +141,7 @@ public static class Scenes
         if (existing != null) return (UnityEngine.Object)existing;
         var go = new GameObject(name);
         go.transform.SetParent(script.transform);
-        if (type == typeof(GameObject)) return go;
-        if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
-        if (type == typeof(Button)) go.AddComponent<Image>();
-        return go.AddComponent(type);
+        return type == typeof(GameObject) ? go : Attach(go, type);
     }
 
     static T Get<T>(MonoBehaviour script, string field) =>
