@@ -78,7 +78,7 @@ public static class Host
     {
         int k = 1;
         if (name.Contains('#')) { k = int.Parse(name.Substring(name.LastIndexOf('#') + 1)); name = name.Substring(0, name.LastIndexOf('#')); }
-        var found = Engine.All(true).Where(g => g.activeInHierarchy && (g.name == name || Engine.PathOf(g).EndsWith("/" + name)))
+        var found = Engine.All(true).Where(g => g.name == name || Engine.PathOf(g).EndsWith("/" + name))
             .Select(g => g.GetComponent<T>()).Where(c => c != null).Skip(k - 1).FirstOrDefault();
         return found ?? throw new KeyNotFoundException($"no active {typeof(T).Name} named {name}");
     }
