@@ -93,6 +93,8 @@ public static class Scenes
         script.playPauseButton.onClick.AddListener(script.TogglePlayPause);
         Get<Button>(script, "錄音開始").onClick.AddListener(script.StartRecording);
         Get<Button>(script, "錄音結束").onClick.AddListener(script.StopRecording);
+        ((Button)Attach(Get<GameObject>(script, "返回紐"), typeof(Button))).onClick.AddListener(script.back);
+        ((Button)Attach(Get<GameObject>(script, "錄音頁叉叉"), typeof(Button))).onClick.AddListener(script.關閉錄音頁);
     }
 
     // Where the scene nests the objects (parent>child,child;…) and which start hidden, as the scene file keeps them.

@@ -336,6 +336,8 @@ public class login : MonoBehaviour
         刪除紐.onClick.AddListener(() =>
         {
             預刪除單號 = 貼文.Rows[ii][0].ToString();
+            SQL_CommString.SQL_連線字串_錄音_SQL(貼文.Rows[ii][13].ToString());
+            SQL_CommString.SQL_連線字串_圖片_SQL(貼文.Rows[ii][12].ToString());
             貼文面.SetActive(false);
             刪除面板.SetActive(true);
         }
@@ -1064,6 +1066,7 @@ public class login : MonoBehaviour
                 }
                 string videoId = itemechild["snippet"]["resourceId"]["videoId"].Value;
                 氣象標題[numOfVideosFetched].text = videoTitle;
+                氣象按鈕[numOfVideosFetched].onClick.RemoveAllListeners();
                 氣象按鈕[numOfVideosFetched].onClick.AddListener(() => OpenWebPage1(videoId));
                 numOfVideosFetched++;
                 if (numOfVideosFetched >= 5)
@@ -1097,6 +1100,7 @@ public class login : MonoBehaviour
                         }
                         string nextVideoId = nextItemechild["snippet"]["resourceId"]["videoId"].Value;
                         氣象標題[numOfVideosFetched].text = nextVideoTitle;
+                        氣象按鈕[numOfVideosFetched].onClick.RemoveAllListeners();
                         氣象按鈕[numOfVideosFetched].onClick.AddListener(() => OpenWebPage1(nextVideoId));
                         numOfVideosFetched++;
                         if (numOfVideosFetched >= 5)
@@ -1157,6 +1161,7 @@ public class login : MonoBehaviour
                     string id = ExtractIDFromURL(href);
                     新聞標題[count].text = title;
                     新聞日期[count].text = date;
+                    新聞按鈕[count].onClick.RemoveAllListeners();
                     新聞按鈕[count].onClick.AddListener(() => OpenWebPage(id));
                 }
                 count++;
@@ -1266,6 +1271,7 @@ public class login : MonoBehaviour
                 CreatePost(i, false);
             }
             post計算();
+            buttonscroll1.onValueChanged.RemoveListener(OnScrollValueChanged);
             buttonscroll1.onValueChanged.AddListener(OnScrollValueChanged);
         }
         Vector2 ss = buttonscroll1.content.anchoredPosition;
@@ -1321,6 +1327,8 @@ public class login : MonoBehaviour
             刪除紐.onClick.AddListener(() =>
             {
                 預刪除單號 = 貼文.Rows[ii][0].ToString();
+                SQL_CommString.SQL_連線字串_錄音_SQL(貼文.Rows[ii][13].ToString());
+                SQL_CommString.SQL_連線字串_圖片_SQL(貼文.Rows[ii][12].ToString());
                 貼文面.SetActive(false);
                 刪除面板.SetActive(true);
             }

@@ -241,6 +241,7 @@ public class 錄音測試 : MonoBehaviour
             {
                 StartCoroutine(LoadGalleryImage(path));
                 主頁.SetActive(true);
+                返回紐.SetActive(true);
             }
             else
             {
@@ -259,6 +260,7 @@ public class 錄音測試 : MonoBehaviour
                 }
                 照片欄數量--;
                 主頁.SetActive(true);
+                返回紐.SetActive(true);
             }
         }, "", "image/*");
 
@@ -436,6 +438,8 @@ public class 錄音測試 : MonoBehaviour
     public void 關閉錄音頁()
     {
         錄音頁.SetActive(false);
+        主頁.SetActive(true);
+        返回紐.SetActive(true);
     }
     public void 刪除錄音()
     {

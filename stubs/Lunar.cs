@@ -39,7 +39,7 @@ namespace Lunar
         public string YearInGanZhi { get; }
         public string MonthInChinese { get; }
         public string DayInChinese { get; }
-        public string DayChongGan => Gan[(stem + 6) % 10].ToString();
+        public string DayChongGan => Gan[(stem + 4) % 10].ToString();
         public string DayChong => Zhi[(branch + 6) % 12].ToString();
         public string DayChongShengXiao => Xiao[(branch + 6) % 12].ToString();
         public string DaySha => "南東北西"[branch % 4].ToString();

@@ -104,13 +104,15 @@ public class LoginTests : Farm
     [Fact]
     public void News_FillsTheFiveNewestRows_AndOpensOneInTheWebView()
     {
-        var output = Run(NewUser.Concat(new[] { "show", "click 新聞按鈕#2", "show" }).ToArray());
+        var main = Shown(Run(NewUser.Append("show").ToArray()));
         var news = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "news.tsv")).Select(l => l.Split('\t')).ToArray();
-        var main = output.Split("Canvas\n")[1];
         Assert.Equal(5, main.Split('\n').Count(l => l.Contains("新聞標題 \"")));
         Assert.Contains($"新聞日期 \"{news[0][0]}\"", main);
-        Assert.Contains("UniWebView https://www.moa.gov.tw/theme_data.php?theme=news&sub_theme=agri&id=", output);
-        Assert.Contains("介紹面", Shown(output));
+        var id = (string)Sql(MainDb, "SELECT 驗證碼 FROM 使用者資料表").Rows[0][0];
+        var output = Run("click 強制登出", "click ID登入", "type 密碼 " + id, "click ID登入Y", "click 新聞按鈕#2", "show", "click 回主畫面", "show");
+        Assert.Single(output.Split('\n'), l => l.StartsWith("UniWebView https://www.moa.gov.tw/theme_data.php?theme=news&sub_theme=agri&id="));
+        Assert.Contains("介紹面", output.Split("Canvas\n")[1]);
+        Assert.DoesNotContain("\nUniWebView\n", output.Substring(output.LastIndexOf("UniWebView https")).Split("Canvas\n")[^1]);
     }
 
     [Fact]

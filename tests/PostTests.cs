@@ -107,7 +107,7 @@ public class PostTests : Farm
         Environment.SetEnvironmentVariable("FARM_MIC", Voice(5));
         var output = Run(Composer.Concat(new[] { "click 新增錄音", "click 錄音開始", "wait 2", "click 錄音結束", "click playPauseButton",
             "wait 1", "show", "wait 3", "show", "slide progressBar 0.5", "show", "click 刪除錄音", "show",
-            "click 新增錄音", "click 關閉錄音頁", "click 新增錄音", "click StartRecording", "wait 181", "show" }).ToArray());
+            "click 新增錄音", "click 錄音頁叉叉", "show", "click 新增錄音", "click StartRecording", "wait 181", "show" }).ToArray());
         var blocks = output.Split("Canvas\n");
         Assert.Contains("timeText \"00:01 / 00:03\"", blocks[1]);
         Assert.Matches(@"progressBar \[slider 0\.3\d\]", blocks[1]);
@@ -115,38 +115,40 @@ public class PostTests : Farm
         Assert.Contains("timeText \"00:01 / 00:03\"", blocks[3]);
         Assert.Contains("錄音紐", blocks[4]);
         Assert.DoesNotContain("錄音顯示", blocks[4]);
-        Assert.Contains("timeText \"00:00 / 03:01\"", blocks[5]);
+        Assert.Contains("\n  返回紐 [image", blocks[5]);
+        Assert.Contains("\n  主頁\n", blocks[5]);
+        Assert.Contains("timeText \"00:00 / 03:01\"", blocks[6]);
     }
 
     [Fact]
     public void LeavingTheComposer_AsksFirstOnlyWhenSomethingWasEntered()
     {
-        Assert.Contains("貼文面", Shown(Run(Composer.Concat(new[] { "click back", "show" }).ToArray())));
-        var output = Run(Composer.Concat(new[] { "click 照片選擇", "click 開啟相機", "click back", "show", "type 貼文內容 草稿", "click back", "show",
-            "click 彈跳否", "show", "click back", "click 彈跳是", "show" }).ToArray());
+        Assert.Contains("貼文面", Shown(Run(Composer.Concat(new[] { "click 返回紐", "show" }).ToArray())));
+        var output = Run(Composer.Concat(Pick(Photo("a.jpg", 40, 30))).Concat(new[] { "click 返回紐", "show", "click 彈跳否", "show",
+            "click 照片選擇", "click 開啟相機", "click 返回紐", "show", "click 返回紐", "click 彈跳是", "show" }).ToArray());
         var blocks = output.Split("Canvas\n");
-        Assert.Contains("主頁", blocks[1]);
-        Assert.DoesNotContain("拍頁", blocks[1]);
-        Assert.Contains("彈跳文字 \"有讀取到內容，是否要放棄編輯\"", blocks[2]);
-        Assert.Contains("貼文內容 [input \"草稿\"]", blocks[3]);
+        Assert.Contains("彈跳文字 \"有讀取到內容，是否要放棄編輯\"", blocks[1]);
+        Assert.Contains("縮圖Array [image 196x196]", blocks[2]);
+        Assert.Contains("主頁", blocks[3]);
+        Assert.DoesNotContain("拍頁", blocks[3]);
         Assert.Contains("貼文面", blocks[4]);
     }
 
-    // Four posts of the signed-in user, numbered 1 (oldest) to 4; post 4 has two photos and a recording.
+    // Five posts of the signed-in user, numbered 1 (oldest) to 5; post 5 has two photos and a recording.
     void SeedPosts()
     {
         var uid = Sql(MainDb, "SELECT 使用者UID FROM 使用者資料表").Rows[0][0];
         var jpeg = File.ReadAllBytes(Photo("a.jpg", 400, 300));
         Environment.SetEnvironmentVariable("FARM_MIC", null);
-        for (int i = 1; i <= 4; i++)
+        for (int i = 1; i <= 5; i++)
         {
-            string number = $"A-{Today}-0000000{i}", sound = i == 4 ? "V00000000" : "";
+            string number = $"A-{Today}-0000000{i}", sound = i == 5 ? "V00000000" : "";
             Sql(MainDb, "INSERT INTO 貼文控制表 (控制表單號, 時間, 內容, 錄音流水號, 地點1, 地點2, UID, 圖片資料庫, 錄音資料庫) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
                 number, $"{Today}-12000{i}", "第" + i + "篇", sound, "雲林縣", "斗六市", uid, "圖片資料庫01", "錄音資料庫01");
-            for (int p = 0; p < (i == 4 ? 2 : 1); p++) Sql(Images, "INSERT INTO 圖片資料庫 VALUES (@p0, @p1, @p2)", $"P0000000{i}{p}", jpeg, number);
+            for (int p = 0; p < (i == 5 ? 2 : 1); p++) Sql(Images, "INSERT INTO 圖片資料庫 VALUES (@p0, @p1, @p2)", $"P0000000{i}{p}", jpeg, number);
         }
         var clip = AudioClip.Create("wav", 44100 * 3, 1, 44100, false);
-        Sql(Sounds, "INSERT INTO 錄音資料庫 VALUES (@p0, @p1, @p2)", "V00000000", WavUtility.FromAudioClip(clip), $"A-{Today}-00000004");
+        Sql(Sounds, "INSERT INTO 錄音資料庫 VALUES (@p0, @p1, @p2)", "V00000000", WavUtility.FromAudioClip(clip), $"A-{Today}-00000005");
     }
 
     [Fact]
@@ -155,13 +157,13 @@ public class PostTests : Farm
         Run(NewUser);
         SeedPosts();
         var output = Run("click 開啟貼文", "show", "drag Post_0/相片 -300 0", "wait 1", "click Post_0/顯示錄音/按鈕", "wait 1", "show",
-            "scroll buttonscroll1 -500 0.05", "show", "scroll buttonscroll1 500 0.95", "show");
+            "click 回主畫面", "click 開啟貼文", "scroll buttonscroll1 -500 0.05", "show", "scroll buttonscroll1 500 0.95", "show");
         var blocks = output.Split("Canvas\n");
         string Post(string block, string name) { var at = block.IndexOf(name + "\n"); var end = block.IndexOf("Post_", at + 1); return block[at..(end < 0 ? ^0 : end)]; }
         Assert.Contains("相片數 \"1/2\"", Post(blocks[1], "Post_0"));
-        Assert.Contains("內容 \"第4篇\"", Post(blocks[1], "Post_0"));
-        Assert.Contains($"時間 \"{Today[..4]}/{Today[4..6]}/{Today[6..]}-12:00:04\"", Post(blocks[1], "Post_0"));
-        Assert.Contains("內容 \"第3篇\"", Post(blocks[1], "Post_1"));
+        Assert.Contains("內容 \"第5篇\"", Post(blocks[1], "Post_0"));
+        Assert.Contains($"時間 \"{Today[..4]}/{Today[4..6]}/{Today[6..]}-12:00:05\"", Post(blocks[1], "Post_0"));
+        Assert.Contains("內容 \"第4篇\"", Post(blocks[1], "Post_1"));
         Assert.Contains("相片數 \"2/2\"", blocks[2]);
         Assert.Contains("時間 \"00:01 / 00:03\"", blocks[2]);
         Assert.Matches("時間軸 \\[slider 0\\.3\\d\\]", blocks[2]);
@@ -174,16 +176,20 @@ public class PostTests : Farm
     {
         Environment.SetEnvironmentVariable("FARM_MIC", Voice(2));
         var photo = Photo("a.jpg", 40, 30);
-        Run(Submit(Pick(photo).Concat(new[] { "click 新增錄音", "click StartRecording", "wait 1", "click StopRecording" }).ToArray()));
-        var output = Run(Reopen.Concat(Pick(photo)).Concat(new[] { "click 新增貼文", "wait 1", "click buttonPrefab1(Clone)/刪除", "show", "click 刪除否", "show",
-            "click buttonPrefab1(Clone)/刪除#2", "click 刪除是", "show" }).ToArray());
+        var recording = new[] { "click 新增錄音", "click StartRecording", "wait 1", "click StopRecording" };
+        Run(Submit(Pick(photo).Concat(recording).ToArray()));
+        Sql(MainDb, "UPDATE 資料庫控制表 SET 資料庫鎖定 = 1");
+        Sql(MainDb, "INSERT INTO 資料庫控制表 VALUES (@p0, 0), (@p1, 0)", "圖片資料庫02", "錄音資料庫02");
+        var output = Run(Reopen.Concat(Pick(photo)).Concat(recording).Concat(new[] { "click 新增貼文", "wait 1", "click buttonPrefab1(Clone)/刪除", "show",
+            "click 刪除否", "show", "click buttonPrefab1(Clone)/刪除", "click 刪除是", "show" }).ToArray());
         var blocks = output.Split("Canvas\n");
         Assert.Contains("刪除面板", blocks[1]);
         Assert.Equal(2, blocks[2].Split('\n').Count(l => l.Contains("buttonPrefab1(Clone)")));
         Assert.Equal(1, Shown(output).Split('\n').Count(l => l.Contains("buttonPrefab1(Clone)")));
-        Assert.Equal($"A-{Today}-00000002", Assert.Single(Sql(MainDb, "SELECT 控制表單號 FROM 貼文控制表").Rows.Cast<DataRow>())[0]);
-        Assert.Equal(1, Sql(Images, "SELECT * FROM 圖片資料庫").Rows.Count);
-        Assert.Equal(0, Sql(Sounds, "SELECT * FROM 錄音資料庫").Rows.Count);
+        Assert.Equal($"A-{Today}-00000001", Assert.Single(Sql(MainDb, "SELECT 控制表單號 FROM 貼文控制表").Rows.Cast<DataRow>())[0]);
+        Assert.Equal((1, 1), (Sql(Images, "SELECT * FROM 圖片資料庫").Rows.Count, Sql(Sounds, "SELECT * FROM 錄音資料庫").Rows.Count));
+        Assert.Equal(0, Sql(Db("圖片資料庫02"), "SELECT * FROM 圖片資料庫").Rows.Count);
+        Assert.Equal(0, Sql(Db("錄音資料庫02"), "SELECT * FROM 錄音資料庫").Rows.Count);
     }
 
     [Fact]
