@@ -112,7 +112,7 @@ public class LoginTests : Farm
         var output = Run("click 強制登出", "click ID登入", "type 密碼 " + id, "click ID登入Y", "click 新聞按鈕#2", "show", "click 回主畫面", "show");
         Assert.Single(output.Split('\n'), l => l.StartsWith("UniWebView https://www.moa.gov.tw/theme_data.php?theme=news&sub_theme=agri&id="));
         Assert.Contains("介紹面", output.Split("Canvas\n")[1]);
-        Assert.DoesNotContain("\nUniWebView\n", output.Substring(output.LastIndexOf("UniWebView https")).Split("Canvas\n")[^1]);
+        Assert.DoesNotContain("UniWebView", Shown(output));
     }
 
     [Fact]
