@@ -30,8 +30,10 @@ public class AudioPlayer : MonoBehaviour
 
         audioSource.clip = recordedClip;
         //播放按鈕
+        playPauseButton.onClick.RemoveListener(TogglePlayPause);
         playPauseButton.onClick.AddListener(TogglePlayPause);
         //進度條
+        progressBar.onValueChanged.RemoveListener(OnProgressBarValueChanged);
         progressBar.onValueChanged.AddListener(OnProgressBarValueChanged);
         // 設定進度條範圍
         UpdateProgressBar();
@@ -95,7 +97,7 @@ public class AudioPlayer : MonoBehaviour
     {
         if (recordedClip != null && !isDraggingProgress)
         {
-            progressBar.value = audioSource.time / recordedClip.length;
+            progressBar.SetValueWithoutNotify(audioSource.time / recordedClip.length);
             // 更新時間文字
             UpdateTimeText();
         }

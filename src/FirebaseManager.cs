@@ -160,9 +160,17 @@ public class FirebaseManager : MonoBehaviour
     }
 
     //重設密碼
-    public async void 重設密碼(string password)
+    public async Task<string> 重設密碼(string password)
     {
-        await auth.CurrentUser.UpdatePasswordAsync(password);
+        try
+        {
+            await auth.CurrentUser.UpdatePasswordAsync(password);
+            return "0-密碼重設成功";
+        }
+        catch (Exception e)
+        {
+            return "1-" + e.Message;
+        }
     }
 
     //重設EMAIL

@@ -21,6 +21,7 @@ public class PhotoScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, I
     private int currentPage = 0;      // 當前頁數
     private int totalPages;           // 總頁數
     public float threshold = 20f;//垂直移動門檻
+    private Coroutine scrollCoroutine; // 進行中的平滑滑動
 
     private void Awake()
     {
@@ -112,7 +113,8 @@ public class PhotoScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, I
         {
             currentPage--;
             float targetNormalizedPosition = (float)currentPage / (totalPages - 1);
-            StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
+            if (scrollCoroutine != null) StopCoroutine(scrollCoroutine);
+            scrollCoroutine = StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
             UpdatePageIndicator();
         }
     }
@@ -123,7 +125,8 @@ public class PhotoScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, I
         {
             currentPage++;
             float targetNormalizedPosition = (float)currentPage / (totalPages - 1);
-            StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
+            if (scrollCoroutine != null) StopCoroutine(scrollCoroutine);
+            scrollCoroutine = StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
             UpdatePageIndicator();
         }
     }
@@ -142,8 +145,9 @@ public class PhotoScrollView : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 
     private void SnapToNearestPage()
     {
-        float targetNormalizedPosition = (float)currentPage / (totalPages - 1);
-        StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
+        float targetNormalizedPosition = totalPages > 1 ? (float)currentPage / (totalPages - 1) : 0f;
+        if (scrollCoroutine != null) StopCoroutine(scrollCoroutine);
+        scrollCoroutine = StartCoroutine(SmoothScrollTo(targetNormalizedPosition));
     }
 
     // 更新頁數顯示

@@ -121,6 +121,7 @@ public class SQL_Module : MonoBehaviour
         }
         catch
         {
+            throw;
         }
     }//SQL語法，不顯示結果，需讀取 
     public static void CmdSet_For_dr(params SqlParameter[] 參數)
@@ -135,6 +136,7 @@ public class SQL_Module : MonoBehaviour
         }
         catch
         {
+            throw;
         }
     }//SQL語法(帶參數)，不顯示結果，需讀取 
     public static void CmdSet_For_pic(string 流水, byte[] 檔案,string 單號)
@@ -151,6 +153,7 @@ public class SQL_Module : MonoBehaviour
         }
         catch
         {
+            throw;
         }
     }//SQL語法，不顯示結果，需讀取 
     public static void CmdSet_For_post(string 內容)
@@ -165,6 +168,7 @@ public class SQL_Module : MonoBehaviour
         }
         catch
         {
+            throw;
         }
     }//SQL語法，不顯示結果，需讀取 
 }

@@ -32,7 +32,7 @@ public class SQL_game_sys : MonoBehaviour
     public static void SQL_使用者_重複搜尋(string 密碼)
     {
         SQL_Module.ConnOpen_SQL();
-        SQL_Module.SQL1 = "SELECT * FROM 使用者資料表 WHERE(驗證碼 LIKE @密碼 )";
+        SQL_Module.SQL1 = "SELECT * FROM 使用者資料表 WHERE(驗證碼 = @密碼 )";
         SQL_Module.CmdSet_For_dr(參數("@密碼", 密碼));
     }
     public static void SQL_使用者_刪除(string UID)
@@ -124,7 +124,7 @@ public class SQL_game_sys : MonoBehaviour
     public static void SQL_使用者_是否APPLE登入(string 驗證碼)
     {
         SQL_Module.ConnOpen_SQL();
-        SQL_Module.SQL1 = "SELECT APPLE登入,APPLE信箱 FROM 使用者資料表  WHERE ( 驗證碼 LIKE @驗證碼) ";
+        SQL_Module.SQL1 = "SELECT APPLE登入,APPLE信箱 FROM 使用者資料表  WHERE ( 驗證碼 = @驗證碼) ";
         SQL_Module.CmdSet_For_dr(參數("@驗證碼", 驗證碼));
     }
     public static void SQL_使用者重設密碼(string UID)

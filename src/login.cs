@@ -412,6 +412,7 @@ public class login : MonoBehaviour
         {
             int i = posts.Count - 1;
             Vector2 sizeDelta = posts[i].GetComponent<RectTransform>().sizeDelta;
+            foreach (RawImage 照片 in posts[i].GetComponentsInChildren<RawImage>()) Destroy(照片.texture);
             Destroy(posts[i]);
             posts.RemoveAt(i);
             Vector2 position = buttonscroll1.content.anchoredPosition;
@@ -421,6 +422,7 @@ public class login : MonoBehaviour
         else
         {
             Vector2 sizeDelta = posts[0].GetComponent<RectTransform>().sizeDelta;
+            foreach (RawImage 照片 in posts[0].GetComponentsInChildren<RawImage>()) Destroy(照片.texture);
             Destroy(posts[0]);
             posts.RemoveAt(0);
             Vector2 position = buttonscroll1.content.anchoredPosition;
@@ -798,8 +800,11 @@ public class login : MonoBehaviour
             if (SQL_Module.dr.Read() && SQL_Module.dr[0].ToString() == "False")
             {
                 await firebaseManager.重設EMAIL($"{Main.Global.使用者ID}{"@jallalin.com"}");
-                firebaseManager.重設密碼(Main.Global.使用者ID);
-                SQL_game_sys.SQL_使用者重設密碼完畢(firebaseManager.user.UserId);
+                string info = await firebaseManager.重設密碼(Main.Global.使用者ID);
+                if (info.Substring(0, 1 - 0) == "0")
+                {
+                    SQL_game_sys.SQL_使用者重設密碼完畢(firebaseManager.user.UserId);
+                }
             }
             編輯頁1.SetActive(true);
             編輯頁2.SetActive(false);
@@ -1046,7 +1051,7 @@ public class login : MonoBehaviour
     {
         string url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults={5}";
 
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)
@@ -1080,7 +1085,7 @@ public class login : MonoBehaviour
                 string nextPageToken = response["nextPageToken"].Value;
                 url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults={5}&pageToken={nextPageToken}";
 
-                UnityWebRequest nextRequest = UnityWebRequest.Get(url);
+                using UnityWebRequest nextRequest = UnityWebRequest.Get(url);
                 yield return nextRequest.SendWebRequest();
 
                 if (nextRequest.result == UnityWebRequest.Result.Success)
@@ -1124,7 +1129,7 @@ public class login : MonoBehaviour
 
     IEnumerator LoadNews(string url)
     {
-        UnityWebRequest webRequest = UnityWebRequest.Get(url);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(url);
         yield return webRequest.SendWebRequest();
 
         if (webRequest.result == UnityWebRequest.Result.Success)
@@ -1406,6 +1411,7 @@ public class login : MonoBehaviour
         // 遍歷 textCopies 列表，刪除每個 Text 物件
         foreach (GameObject textObject in copy)
         {
+            foreach (RawImage 照片 in textObject.GetComponentsInChildren<RawImage>()) Destroy(照片.texture);
             Destroy(textObject);
         }
 

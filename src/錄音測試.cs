@@ -279,12 +279,13 @@ public class 錄音測試 : MonoBehaviour
     }
     private IEnumerator LoadGalleryImage(string path)
     {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture("file://" + path);
+        using UnityWebRequest www = UnityWebRequestTexture.GetTexture("file://" + path);
         yield return www.SendWebRequest();
 
         if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
         {
             Debug.LogError("Failed to load image: " + www.error);
+            欄位刪除(照片欄數量 - 1);
         }
         else
         {
@@ -350,7 +351,7 @@ public class 錄音測試 : MonoBehaviour
     }
     internal static Texture2D AdjustImageOrientation(Texture2D originalTexture, ExifOrientation orientation)
     {
-        Texture2D transformedTexture = new Texture2D(originalTexture.width, originalTexture.height);
+        Texture2D transformedTexture;
         // Only these four Exif orientations are handled. Mirrored or unknown values return the
         // input unchanged.
         switch (orientation)
@@ -358,13 +359,13 @@ public class 錄音測試 : MonoBehaviour
             case ExifOrientation.TopLeft:
                 transformedTexture = originalTexture;
                 break;
-            case ExifOrientation.TopRight:
+            case ExifOrientation.RightTop:
                 transformedTexture = RotateImage(originalTexture, -90f);
                 break;
             case ExifOrientation.BottomRight:
                 transformedTexture = RotateImage(originalTexture, 180f);
                 break;
-            case ExifOrientation.BottomLeft:
+            case ExifOrientation.LeftBottom:
                 transformedTexture = RotateImage(originalTexture, 90f);
                 break;
             default:
@@ -638,7 +639,7 @@ public class 錄音測試 : MonoBehaviour
     {
         Texture2D AdjustTextureOrientation(Texture2D originalTexture, DeviceOrientation orientation)
         {
-            Texture2D transformedTexture = new Texture2D(originalTexture.width, originalTexture.height);
+            Texture2D transformedTexture;
             switch (orientation)
             {
                 case DeviceOrientation.LandscapeLeft:
@@ -792,9 +793,9 @@ public class 錄音測試 : MonoBehaviour
             縮圖Array[照片欄數量 - 1].texture = b;
             相片選擇頁.SetActive(false);
         }
-        // Stops and releases the camera even when nothing was captured. Expects open_Camera to
-        // have created myCam.
-        myCam.Stop();
+        // Stops and releases the camera, if permission let open_Camera create it, even when
+        // nothing was captured.
+        myCam?.Stop();
         myCam = null;
         拍頁.SetActive(false);
         主頁.SetActive(true);
@@ -807,9 +808,11 @@ public class 錄音測試 : MonoBehaviour
         float Longitude = 0;
         if (Input.location.isEnabledByUser)
         {
-            // 等待位置服務開啟
-            while (Input.location.status == LocationServiceStatus.Initializing)
+            // 等待位置服務開啟，最多 20 秒
+            float 等待 = 0;
+            while (Input.location.status == LocationServiceStatus.Initializing && 等待 < 20)
             {
+                等待 += Time.deltaTime;
                 yield return null;
             }
 
@@ -826,7 +829,8 @@ public class 錄音測試 : MonoBehaviour
             {
                 Debug.LogWarning("Location services are not enabled.");
             }
-            // The location service is stopped once a fix is read, and geocoding always follows.
+            // The location service is stopped after the wait, with or without a fix, and geocoding
+            // always follows.
             Input.location.Stop();
             yield return StartCoroutine(GetGeocodingData(Latitude, Longitude));
         }
@@ -1049,7 +1053,7 @@ public class 錄音測試 : MonoBehaviour
     {
         if (拍頁.activeSelf == true)
         {
-            myCam.Stop();
+            myCam?.Stop();
             myCam = null;
             拍頁.SetActive(false);
             相片選擇頁.SetActive(false);
@@ -1090,9 +1094,13 @@ public class 錄音測試 : MonoBehaviour
         彈跳文字.text = str;
 
         // 監聽彈跳式面板的事件
+        彈跳叉.onClick.RemoveAllListeners();
+        彈跳是.onClick.RemoveAllListeners();
+        彈跳否.onClick.RemoveAllListeners();
         彈跳叉.onClick.AddListener(Onclick3);
         // RemoveListener matches by delegate equality, so each handler detaches the listener it
-        // added after it runs once. A button that is never clicked keeps its listener.
+        // added after it runs once. A button that is never clicked keeps its listener until the
+        // panel opens again.
         void Onclick3()
         {
             叉監聽();

@@ -8,11 +8,12 @@ using MetadataExtractor.Formats.Jpeg;
 
 namespace ExifLib
 {
-    // Values are the Exif tag values. 2, 4, 5 and 7 are the mirrored ones.
+    // Values are the Exif tag values, named by where row 0 and column 0 of the stored image
+    // lie on screen; 2, 4, 5 and 7 are the mirrored ones.
     public enum ExifOrientation
     {
-        TopLeft = 1, FlipHorizontal = 2, BottomRight = 3, FlipVertical = 4,
-        Transpose = 5, TopRight = 6, Transverse = 7, BottomLeft = 8
+        TopLeft = 1, TopRight = 2, BottomRight = 3, BottomLeft = 4,
+        LeftTop = 5, RightTop = 6, RightBottom = 7, LeftBottom = 8
     }
 
     public class JpegInfo

@@ -84,6 +84,7 @@ namespace UnityEngine.UI
             get => current;
             set { var v = Math.Clamp(value, 0f, 1f); if (v == current) return; current = v; onValueChanged.Invoke(v); }
         }
+        public void SetValueWithoutNotify(float input) => current = Math.Clamp(input, 0f, 1f);
     }
 
     public class CanvasScaler : Behaviour

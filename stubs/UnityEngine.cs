@@ -49,6 +49,8 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponentInChildren<T>() =>
             GetComponent<T>() is T c && c != null ? c : transform.children.Select(t => t.gameObject.GetComponentInChildren<T>()).FirstOrDefault(x => x != null);
+        public T[] GetComponentsInChildren<T>() => !active ? new T[0] :
+            components.OfType<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -78,6 +80,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
     }
 
     public class Transform : Component
@@ -197,7 +200,7 @@ namespace UnityEngine
                     WaitForEndOfFrame _ => false,
                     _ => frameCount > r.frame,
                 };
-                if (ready) Step(r);
+                if (ready && routines.Contains(r)) Step(r);
             }
             foreach (var r in routines.Where(r => r.wait is WaitForEndOfFrame).ToList()) Step(r);
             foreach (var g in doomed.ToList()) DestroyNow(g);
@@ -220,6 +223,8 @@ namespace UnityEngine
             Step(r);
             return r.handle;
         }
+
+        internal static void StopCoroutine(Coroutine handle) => routines.RemoveAll(r => r.handle == handle);
 
         static void Step(Routine r)
         {
@@ -324,7 +329,7 @@ namespace UnityEngine
         public static string persistentDataPath => Path.GetFullPath(Environment.GetEnvironmentVariable("FARM_DATA") ?? "data");
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) => new AsyncOperation();
-        public static bool HasUserAuthorization(UserAuthorization mode) => true;
+        public static bool HasUserAuthorization(UserAuthorization mode) => Environment.GetEnvironmentVariable("FARM_DENY") != mode.ToString();
     }
 
     public enum UserAuthorization { WebCam = 1, Microphone = 2 }
@@ -388,8 +393,9 @@ namespace UnityEngine
         int startFrame;
         static string[] Setting => Environment.GetEnvironmentVariable("FARM_LOCATION")?.Split(',');
         public bool isEnabledByUser => Setting != null;
-        public LocationServiceStatus status => state == LocationServiceStatus.Initializing && Engine.frameCount > startFrame ? LocationServiceStatus.Running : state;
-        public LocationInfo lastData => new LocationInfo { latitude = float.Parse(Setting[0]), longitude = float.Parse(Setting[1]) };
+        static bool Fix => Setting?.Length == 2;
+        public LocationServiceStatus status => state == LocationServiceStatus.Initializing && Engine.frameCount > startFrame && Fix ? LocationServiceStatus.Running : state;
+        public LocationInfo lastData => Fix ? new LocationInfo { latitude = float.Parse(Setting[0]), longitude = float.Parse(Setting[1]) } : new LocationInfo();
         public void Start() { state = isEnabledByUser ? LocationServiceStatus.Initializing : LocationServiceStatus.Failed; startFrame = Engine.frameCount; }
         public void Stop() => state = LocationServiceStatus.Stopped;
     }

@@ -21,7 +21,7 @@ public abstract class Farm : IDisposable
     {
         Environment.SetEnvironmentVariable("FARM_DATA", data);
         Environment.SetEnvironmentVariable("FARM_WEB", web);
-        foreach (var n in new[] { "FARM_GOOGLE_ACCOUNT", "FARM_CAMERA", "FARM_MIC", "FARM_LOCATION" }) Environment.SetEnvironmentVariable(n, null);
+        foreach (var n in new[] { "FARM_GOOGLE_ACCOUNT", "FARM_CAMERA", "FARM_MIC", "FARM_LOCATION", "FARM_DENY" }) Environment.SetEnvironmentVariable(n, null);
         Engine.Errors.Clear();
     }
 

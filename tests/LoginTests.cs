@@ -59,14 +59,16 @@ public class LoginTests : Farm
     {
         Run(NewUser.Append("click 強制登出").ToArray());
         var id = (string)Sql(MainDb, "SELECT 驗證碼 FROM 使用者資料表").Rows[0][0];
-        var output = Run("click ID登入", "click ID登入Y", "show", "type 密碼 nosuchid", "click ID登入Y", "show", "click ID登入N", "show",
+        var output = Run("click ID登入", "click ID登入Y", "show", "type 密碼 nosuchid", "click ID登入Y", "show", "type 密碼 %", "click ID登入Y", "show",
+            "click ID登入N", "show",
             "click ID登入", "type 密碼 " + id, "click ID登入Y", "show");
         var blocks = output.Split("Canvas\n");
         Assert.Contains("錯誤訊息2_lb \"未輸入ID\"", blocks[1]);
         Assert.Contains("錯誤訊息2_lb \"查無ID\"", blocks[2]);
-        Assert.Contains("登入1", blocks[3]);
-        Assert.Contains("主畫面", blocks[4]);
-        Assert.DoesNotContain("登入頁", blocks[4]);
+        Assert.Contains("錯誤訊息2_lb \"查無ID\"", blocks[3]);
+        Assert.Contains("登入1", blocks[4]);
+        Assert.Contains("主畫面", blocks[5]);
+        Assert.DoesNotContain("登入頁", blocks[5]);
     }
 
     [Fact]

@@ -47,6 +47,10 @@ public class PostTests : Farm
         Assert.Contains("內容 \"稻子抽穗了\"", screen);
         Assert.Contains("地點 \"臺南市東區\"", screen);
         Assert.Contains("相片數 \"1/2\"", screen);
+        Environment.SetEnvironmentVariable("FARM_LOCATION", "indoors");
+        Run(Reopen.Concat(Pick(photo)).Concat(new[] { "click 新增貼文", "wait 21" }).ToArray());
+        post = Sql(MainDb, "SELECT * FROM 貼文控制表 ORDER BY 控制表單號 DESC").Rows[0];
+        Assert.Equal(new object[] { $"A-{Today}-00000002", "", "" }, new[] { "控制表單號", "地點1", "地點2" }.Select(c => post[c]));
     }
 
     [Fact]
@@ -91,6 +95,10 @@ public class PostTests : Farm
         Assert.Contains("拍照用 [image 300x400]", output.Split("Canvas\n")[^2]);
         Assert.Contains("縮圖Array [image 196x196]", Shown(output));
         Assert.DoesNotContain("拍頁", Shown(output));
+        Environment.SetEnvironmentVariable("FARM_DENY", "WebCam");
+        output = Run(Reopen.Concat(new[] { "click 照片選擇", "click 開啟相機", "click 返回紐", "show", "click 照片選擇", "click 開啟相機", "click 相機鈕", "show" }).ToArray());
+        Assert.All(output.Split("Canvas\n")[1..], b => Assert.DoesNotContain("拍頁", b));
+        Assert.DoesNotContain(Engine.Errors, e => e.StartsWith("Exception"));
     }
 
     [Fact]
@@ -169,6 +177,9 @@ public class PostTests : Farm
         Assert.Matches("時間軸 \\[slider 0\\.3\\d\\]", blocks[2]);
         Assert.Equal(new[] { "Post_1", "Post_2", "Post_3" }, blocks[3].Split('\n').Where(l => l.Trim().StartsWith("Post_")).Select(l => l.Trim()));
         Assert.Equal(new[] { "Post_0", "Post_1", "Post_2" }, blocks[4].Split('\n').Where(l => l.Trim().StartsWith("Post_")).Select(l => l.Trim()));
+        Run("click 開啟貼文", "drag Post_0/相片 -300 0", "drag Post_0/相片 300 0", "drag Post_1/相片 -50 0", "wait 2");
+        float Page(string post) => Engine.All(true).First(g => Engine.PathOf(g).EndsWith(post + "/相片")).GetComponent<UnityEngine.UI.ScrollRect>().horizontalNormalizedPosition;
+        Assert.Equal((0f, 0f), (Page("Post_0"), Page("Post_1")));
     }
 
     [Fact]
