@@ -200,7 +200,7 @@ namespace UnityEngine
                     WaitForEndOfFrame _ => false,
                     _ => frameCount > r.frame,
                 };
-                if (ready && routines.Contains(r)) Step(r);
+                if (ready) Step(r);
             }
             foreach (var r in routines.Where(r => r.wait is WaitForEndOfFrame).ToList()) Step(r);
             foreach (var g in doomed.ToList()) DestroyNow(g);
@@ -228,6 +228,7 @@ namespace UnityEngine
 
         static void Step(Routine r)
         {
+            if (!routines.Contains(r)) return; // stopped meanwhile
             bool more = false;
             if (r.owner != null && r.owner.gameObject.activeInHierarchy)
             {
