@@ -534,11 +534,11 @@ public class login : MonoBehaviour
                 string password = GenerateRandomPassword();
                 string GoogleUserName = await CheckAndRegister_google(password);
                 string info = await firebaseManager.Google登入(authCode, serverAuthCode, GoogleUserName);
-                if (info.Substring(0, 1 - 0) == "0")
+                if (info.Substring(0, 1) == "0")
                 {
                     查詢暱稱();
                 }
-                else if (info.Substring(0, 1 - 0) == "1")
+                else if (info.Substring(0, 1) == "1")
                 {
                     錯誤訊息2_lb.GetComponent<TextMeshProUGUI>().text = info.Substring(2, info.Length - 2);
                 }
@@ -553,13 +553,13 @@ public class login : MonoBehaviour
 
     public async void 登入()
     {
-        string email = $"{密碼.text}{"@jallalin.com"}";
+        string email = $"{密碼.text}@jallalin.com";
         String info = await firebaseManager.登入(email, 密碼.text);
-        if (info.Substring(0, 1 - 0) == "0")
+        if (info.Substring(0, 1) == "0")
         {
             查詢暱稱();
         }
-        else if (info.Substring(0, 1 - 0) == "1")
+        else if (info.Substring(0, 1) == "1")
         {
             錯誤訊息2_lb.GetComponent<TextMeshProUGUI>().text = info.Substring(2, info.Length - 2);
         }
@@ -605,11 +605,11 @@ public class login : MonoBehaviour
         錯誤訊息2_lb.GetComponent<TextMeshProUGUI>().text = "";
         string password = GenerateRandomPassword();
         String info = await CheckAndRegister(password);
-        if (info.Substring(0, 1 - 0) == "0")
+        if (info.Substring(0, 1) == "0")
         {
             查詢暱稱();
         }
-        else if (info.Substring(0, 1 - 0) == "1" || info.Substring(0, 1 - 0) == "2")
+        else if (info.Substring(0, 1) == "1" || info.Substring(0, 1) == "2")
         {
             錯誤訊息2_lb.GetComponent<TextMeshProUGUI>().text = info.Substring(2, info.Length - 2);
         }
@@ -637,7 +637,7 @@ public class login : MonoBehaviour
         }
         else
         {
-            string email = $"{tempPassword}{"@jallalin.com"}";
+            string email = $"{tempPassword}@jallalin.com";
             String info = await firebaseManager.Register(email, tempPassword);
             return info;
         }
@@ -782,11 +782,11 @@ public class login : MonoBehaviour
             SQL_game_sys.SQL_使用者_刪除所有貼文(firebaseManager.user.UserId);
             string info = await firebaseManager.刪除使用者();
 
-            if (info.Substring(0, 1 - 0) == "0")
+            if (info.Substring(0, 1) == "0")
             {
 
             }
-            else if (info.Substring(0, 1 - 0) == "1")
+            else if (info.Substring(0, 1) == "1")
             {
                 錯誤訊息2_lb.SetActive(true);
                 錯誤訊息2_lb.GetComponent<TextMeshProUGUI>().text = info.Substring(2, info.Length - 2);
@@ -799,9 +799,9 @@ public class login : MonoBehaviour
             SQL_game_sys.SQL_使用者重設密碼(firebaseManager.user.UserId);
             if (SQL_Module.dr.Read() && SQL_Module.dr[0].ToString() == "False")
             {
-                await firebaseManager.重設EMAIL($"{Main.Global.使用者ID}{"@jallalin.com"}");
+                await firebaseManager.重設EMAIL($"{Main.Global.使用者ID}@jallalin.com");
                 string info = await firebaseManager.重設密碼(Main.Global.使用者ID);
-                if (info.Substring(0, 1 - 0) == "0")
+                if (info.Substring(0, 1) == "0")
                 {
                     SQL_game_sys.SQL_使用者重設密碼完畢(firebaseManager.user.UserId);
                 }
@@ -1049,7 +1049,7 @@ public class login : MonoBehaviour
 
     IEnumerator GetPlaylistVideos(string playlistId, string apiKey)
     {
-        string url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults={5}";
+        string url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults=5";
 
         using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
@@ -1083,7 +1083,7 @@ public class login : MonoBehaviour
             while (numOfVideosFetched < 5 && response["nextPageToken"] != null)
             {
                 string nextPageToken = response["nextPageToken"].Value;
-                url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults={5}&pageToken={nextPageToken}";
+                url = $"https://www.googleapis.com/youtube/v3/playlistItems?part=snippet&playlistId={playlistId}&key={apiKey}&maxResults=5&pageToken={nextPageToken}";
 
                 using UnityWebRequest nextRequest = UnityWebRequest.Get(url);
                 yield return nextRequest.SendWebRequest();
