@@ -215,7 +215,7 @@ public class login : MonoBehaviour
 
     private IEnumerator AnimateText()
     {
-        String qqq = 讀取.text.ToString();
+        String 原文字 = 讀取.text;
         while (true)
         {
             yield return new WaitForSeconds(0.5f); // 控制每0.5秒轉一圈
@@ -229,7 +229,7 @@ public class login : MonoBehaviour
                 loadingText = ""; // 到達max量之後重置
                 dotCount = 0;
             }
-            讀取.text = qqq + loadingText;
+            讀取.text = 原文字 + loadingText;
         }
     }
 
@@ -265,26 +265,23 @@ public class login : MonoBehaviour
 
         if (buttonscroll1.velocity.y > 0 && buttonscroll1.normalizedPosition.y > 0.9f && currentIndex > 1)
         {
-            bool xxx = true;
             isLoadingPost = true;
-            RemovePost(xxx);
+            RemovePost(true);
             currentIndex--;
-            CreatePost(currentIndex - 1, xxx);
+            CreatePost(currentIndex - 1, true);
             post計算();
             isLoadingPost = false;
         }
         // 如果是向下滾動且接近底部，則生成新的 "按照鈕" 並移除最上面的
         else if (buttonscroll1.velocity.y < 0 && buttonscroll1.normalizedPosition.y < 0.1f && currentIndex < GetTotalPostsCount() - 2)
         {
-            bool xxx = false;
             isLoadingPost = true;
-            RemovePost(xxx);
+            RemovePost(false);
             currentIndex++;
-            CreatePost(currentIndex + 1, xxx);
+            CreatePost(currentIndex + 1, false);
             post計算();
             isLoadingPost = false;
         }
-        Vector2 abc = buttonscroll1.content.anchoredPosition;
     }
 
     // 創建一個 "按照鈕"
@@ -332,12 +329,11 @@ public class login : MonoBehaviour
         Button 錄音紐 = 錄音.transform.Find("按鈕")?.GetComponent<Button>();
         Slider 錄音時間軸 = 錄音.transform.Find("時間軸")?.GetComponent<Slider>();
         Button 刪除紐 = newPost.transform.Find("刪除")?.GetComponent<Button>();
-        int ii = i;
         刪除紐.onClick.AddListener(() =>
         {
-            預刪除單號 = 貼文.Rows[ii][0].ToString();
-            SQL_CommString.SQL_連線字串_錄音_SQL(貼文.Rows[ii][13].ToString());
-            SQL_CommString.SQL_連線字串_圖片_SQL(貼文.Rows[ii][12].ToString());
+            預刪除單號 = 貼文.Rows[i][0].ToString();
+            SQL_CommString.SQL_連線字串_錄音_SQL(貼文.Rows[i][13].ToString());
+            SQL_CommString.SQL_連線字串_圖片_SQL(貼文.Rows[i][12].ToString());
             貼文面.SetActive(false);
             刪除面板.SetActive(true);
         }
@@ -490,13 +486,13 @@ public class login : MonoBehaviour
 
             if (texture.width > texture.height)
             {
-                float wwww = 滾動框.GetComponent<RectTransform>().rect.width / texture.width;
-                rawImage.rectTransform.sizeDelta = new Vector2(滾動框.GetComponent<RectTransform>().rect.width, texture.height * wwww); // 使用原始寬度和高度
+                float 比例 = 滾動框.GetComponent<RectTransform>().rect.width / texture.width;
+                rawImage.rectTransform.sizeDelta = new Vector2(滾動框.GetComponent<RectTransform>().rect.width, texture.height * 比例); // 使用原始寬度和高度
             }
             else
             {
-                float wwww = 滾動框.GetComponent<RectTransform>().rect.width / texture.height;
-                rawImage.rectTransform.sizeDelta = new Vector2(texture.width * wwww, 880);
+                float 比例 = 滾動框.GetComponent<RectTransform>().rect.width / texture.height;
+                rawImage.rectTransform.sizeDelta = new Vector2(texture.width * 比例, 880);
             }
 
 
@@ -529,11 +525,11 @@ public class login : MonoBehaviour
             else
             {
                 var tempUser = task.Result;
-                string authCode = tempUser.IdToken;
+                string idToken = tempUser.IdToken;
                 string serverAuthCode = tempUser.AuthCode;
                 string password = GenerateRandomPassword();
-                string GoogleUserName = await CheckAndRegister_google(password);
-                string info = await firebaseManager.Google登入(authCode, serverAuthCode, GoogleUserName);
+                string googlePassword = await CheckAndRegister_google(password);
+                string info = await firebaseManager.Google登入(idToken, serverAuthCode, googlePassword);
                 if (info.Substring(0, 1) == "0")
                 {
                     查詢暱稱();
@@ -629,31 +625,27 @@ public class login : MonoBehaviour
 
     public async Task<string> CheckAndRegister(string password)
     {
-        string tempPassword = password;
-        SQL_game_sys.SQL_使用者_重複搜尋(tempPassword);
+        SQL_game_sys.SQL_使用者_重複搜尋(password);
         if (SQL_Module.dr.Read())
         {
             return await CheckAndRegister(GenerateRandomPassword());
         }
         else
         {
-            string email = $"{tempPassword}@jallalin.com";
-            String info = await firebaseManager.Register(email, tempPassword);
-            return info;
+            string email = $"{password}@jallalin.com";
+            return await firebaseManager.Register(email, password);
         }
     }
     public async Task<string> CheckAndRegister_google(string password)
     {
-        string tempPassword = password;
-        SQL_game_sys.SQL_使用者_重複搜尋(tempPassword);
+        SQL_game_sys.SQL_使用者_重複搜尋(password);
         if (SQL_Module.dr.Read())
         {
             return await CheckAndRegister_google(GenerateRandomPassword());
         }
         else
         {
-            String info = tempPassword;
-            return info;
+            return password;
         }
     }
 
@@ -768,16 +760,15 @@ public class login : MonoBehaviour
             SQL_game_sys.SQL_使用者_查詢貼文(firebaseManager.user.UserId);
             SQL_Module.da.Fill(ds);
             System.Data.DataTable dt = ds.Tables[0];
-            int i;
-            for (i = 0; i < dt.Rows.Count; i++)
+            for (int i = 0; i < dt.Rows.Count; i++)
             {
-                string a = dt.Rows[i][0].ToString();
+                string 單號 = dt.Rows[i][0].ToString();
                 圖片資料庫名稱 = dt.Rows[i][12].ToString();
                 錄音資料庫名稱 = dt.Rows[i][13].ToString();
                 SQL_CommString.SQL_連線字串_錄音_SQL(錄音資料庫名稱);
                 SQL_CommString.SQL_連線字串_圖片_SQL(圖片資料庫名稱);
-                SQL_game_sys.SQL_使用者_刪除圖片(a);
-                SQL_game_sys.SQL_使用者_刪除錄音(a);
+                SQL_game_sys.SQL_使用者_刪除圖片(單號);
+                SQL_game_sys.SQL_使用者_刪除錄音(單號);
             }
             SQL_game_sys.SQL_使用者_刪除所有貼文(firebaseManager.user.UserId);
             string info = await firebaseManager.刪除使用者();
@@ -1063,13 +1054,13 @@ public class login : MonoBehaviour
             int numOfVideosFetched = 0;
             foreach (KeyValuePair<string, JSONNode> item in items)
             {
-                JSONNode itemechild = item;
-                string videoTitle = itemechild["snippet"]["title"].Value;
+                JSONNode itemNode = item;
+                string videoTitle = itemNode["snippet"]["title"].Value;
                 if (videoTitle == "Deleted video" || videoTitle == "Private video")
                 {
                     continue;
                 }
-                string videoId = itemechild["snippet"]["resourceId"]["videoId"].Value;
+                string videoId = itemNode["snippet"]["resourceId"]["videoId"].Value;
                 氣象標題[numOfVideosFetched].text = videoTitle;
                 氣象按鈕[numOfVideosFetched].onClick.RemoveAllListeners();
                 氣象按鈕[numOfVideosFetched].onClick.AddListener(() => OpenWebPage1(videoId));
@@ -1097,13 +1088,13 @@ public class login : MonoBehaviour
 
                     foreach (KeyValuePair<string, JSONNode> nextItem in nextItems)
                     {
-                        JSONNode nextItemechild = nextItem;
-                        string nextVideoTitle = nextItemechild["snippet"]["title"].Value;
+                        JSONNode nextItemNode = nextItem;
+                        string nextVideoTitle = nextItemNode["snippet"]["title"].Value;
                         if (nextVideoTitle == "Deleted video" || nextVideoTitle == "Private video")
                         {
                             continue;
                         }
-                        string nextVideoId = nextItemechild["snippet"]["resourceId"]["videoId"].Value;
+                        string nextVideoId = nextItemNode["snippet"]["resourceId"]["videoId"].Value;
                         氣象標題[numOfVideosFetched].text = nextVideoTitle;
                         氣象按鈕[numOfVideosFetched].onClick.RemoveAllListeners();
                         氣象按鈕[numOfVideosFetched].onClick.AddListener(() => OpenWebPage1(nextVideoId));
@@ -1279,9 +1270,9 @@ public class login : MonoBehaviour
             buttonscroll1.onValueChanged.RemoveListener(OnScrollValueChanged);
             buttonscroll1.onValueChanged.AddListener(OnScrollValueChanged);
         }
-        Vector2 ss = buttonscroll1.content.anchoredPosition;
-        ss.y = 0;
-        buttonscroll1.content.anchoredPosition = ss;
+        Vector2 position = buttonscroll1.content.anchoredPosition;
+        position.y = 0;
+        buttonscroll1.content.anchoredPosition = position;
 
     }
     private void 讀取貼文()
