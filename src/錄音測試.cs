@@ -160,7 +160,7 @@ public class 錄音測試 : MonoBehaviour
     private IEnumerator AnimateText()
     {
         // The base text is captured once so the dots, cycling 0 to 3 every 0.5 s, never pile up.
-        string qqq = 讀取.text;
+        string 原文字 = 讀取.text;
         while (true)
         {
             yield return new WaitForSeconds(0.5f);
@@ -174,7 +174,7 @@ public class 錄音測試 : MonoBehaviour
                 loadingText = "";
                 dotCount = 0;
             }
-            讀取.text = qqq + loadingText;
+            讀取.text = 原文字 + loadingText;
         }
     }
     public void 照片選擇()
@@ -209,7 +209,7 @@ public class 錄音測試 : MonoBehaviour
     {
         // At full count, the text field is what follows the last slot. Otherwise the empty slot
         // after the photos is hidden. Both use the count before it is decremented.
-        if (照片欄數量 == 5)
+        if (照片欄數量 == 照片欄Array.Length)
         {
             文字欄.SetActive(false);
         }
@@ -250,7 +250,7 @@ public class 錄音測試 : MonoBehaviour
                 // decremented.
                 照片欄新增Array[照片欄數量 - 1].SetActive(true);
                 照片欄刪除Array[照片欄數量 - 1].SetActive(false);
-                if (照片欄數量 == 5)
+                if (照片欄數量 == 照片欄Array.Length)
                 {
                     文字欄.SetActive(false);
                 }
@@ -333,8 +333,8 @@ public class 錄音測試 : MonoBehaviour
         // ratioX reduces to 1 / newWidth, so pixel x samples at u = x / newWidth. Example: for a
         // 196-wide target, x = 195 samples at u ≈ 0.995. The source size only affects the bilinear
         // filtering, not where each pixel samples.
-        float ratioX = (1.0f / originalTexture.width) * ((float)originalTexture.width / (float)newWidth);
-        float ratioY = (1.0f / originalTexture.height) * ((float)originalTexture.height / (float)newHeight);
+        float ratioX = (1.0f / originalTexture.width) * ((float)originalTexture.width / newWidth);
+        float ratioY = (1.0f / originalTexture.height) * ((float)originalTexture.height / newHeight);
 
         for (int x = 0; x < newWidth; x++)
         {
@@ -684,8 +684,8 @@ public class 錄音測試 : MonoBehaviour
             Texture2D resizedTexture = new Texture2D(newWidth, newHeight, originalTexture.format, true);
             Color[] pixels = new Color[newWidth * newHeight];
 
-            float ratioX = (1.0f / originalTexture.width) * ((float)originalTexture.width / (float)newWidth);
-            float ratioY = (1.0f / originalTexture.height) * ((float)originalTexture.height / (float)newHeight);
+            float ratioX = (1.0f / originalTexture.width) * ((float)originalTexture.width / newWidth);
+            float ratioY = (1.0f / originalTexture.height) * ((float)originalTexture.height / newHeight);
 
             for (int x = 0; x < newWidth; x++)
             {
@@ -766,8 +766,8 @@ public class 錄音測試 : MonoBehaviour
 
             return rotatedTexture;
         }
-        Texture2D tt = CapturePhoto();
-        if (tt != null && 照片欄數量 < 照片欄Array.Length)
+        Texture2D 照片 = CapturePhoto();
+        if (照片 != null && 照片欄數量 < 照片欄Array.Length)
         {
             照片欄數量++;
             照片欄新增Array[照片欄數量 - 1].SetActive(false);
@@ -780,17 +780,17 @@ public class 錄音測試 : MonoBehaviour
             {
                 照片欄Array[照片欄數量].SetActive(true);
             }
-            Texture2D c = tt;
-            Texture2D b = tt;
+            Texture2D 上傳圖 = 照片;
+            Texture2D 縮圖 = 照片;
             // The thumbnail is resized before the orientation step. The upload copy keeps the
             // camera resolution.
-            b = ResizeTexture(b, 196, 196);
-            DeviceOrientation orientation1 = Input.deviceOrientation;
-            失敗1.text += orientation1.ToString();
-            c = AdjustTextureOrientation(c, orientation1);
-            b = AdjustTextureOrientation(b, orientation1);
-            上傳圖Array[照片欄數量 - 1] = c;
-            縮圖Array[照片欄數量 - 1].texture = b;
+            縮圖 = ResizeTexture(縮圖, 196, 196);
+            DeviceOrientation 裝置方向 = Input.deviceOrientation;
+            失敗1.text += 裝置方向.ToString();
+            上傳圖 = AdjustTextureOrientation(上傳圖, 裝置方向);
+            縮圖 = AdjustTextureOrientation(縮圖, 裝置方向);
+            上傳圖Array[照片欄數量 - 1] = 上傳圖;
+            縮圖Array[照片欄數量 - 1].texture = 縮圖;
             相片選擇頁.SetActive(false);
         }
         // Stops and releases the camera, if permission let open_Camera create it, even when
@@ -875,9 +875,9 @@ public class 錄音測試 : MonoBehaviour
 
             // 遍历结果数组，寻找具有中文名称的县和乡镇
             string 都市鄉鎮 = "";
-            foreach (KeyValuePair<string, JSONNode> 成績 in 結果)
+            foreach (KeyValuePair<string, JSONNode> 地點結果 in 結果)
             {
-                JSONArray 地理位置成分 = 成績.Value["address_components"].AsArray;
+                JSONArray 地理位置成分 = 地點結果.Value["address_components"].AsArray;
 
                 string 縣 = "";
                 string 鄉 = "";
@@ -930,9 +930,9 @@ public class 錄音測試 : MonoBehaviour
             if (string.IsNullOrEmpty(都市鄉鎮))
             {
                 // 遍历结果数组，改用简称寻找县和乡镇
-                foreach (KeyValuePair<string, JSONNode> 成績 in 結果)
+                foreach (KeyValuePair<string, JSONNode> 地點結果 in 結果)
                 {
-                    JSONArray 地理位置成分 = 成績.Value["address_components"].AsArray;
+                    JSONArray 地理位置成分 = 地點結果.Value["address_components"].AsArray;
 
                     string 縣 = "";
                     string 鄉 = "";
@@ -1036,9 +1036,8 @@ public class 錄音測試 : MonoBehaviour
             // inserted before the next number is derived. Example: if the query returns P00000041,
             // the first image gets P00000042, and the next lookup should then see that row.
             Set_圖片流水號(i);
-            // Encoded as JPEG despite the variable name.
-            byte[] pngBytes = 上傳圖Array[i].EncodeToJPG();
-            SQL_game_sys.SQL_新增圖片(圖片流水[i], pngBytes, 控制表單號);
+            byte[] jpgBytes = 上傳圖Array[i].EncodeToJPG();
+            SQL_game_sys.SQL_新增圖片(圖片流水[i], jpgBytes, 控制表單號);
         }
 
         //貼文新增
@@ -1097,28 +1096,28 @@ public class 錄音測試 : MonoBehaviour
         彈跳叉.onClick.RemoveAllListeners();
         彈跳是.onClick.RemoveAllListeners();
         彈跳否.onClick.RemoveAllListeners();
-        彈跳叉.onClick.AddListener(Onclick3);
+        彈跳叉.onClick.AddListener(Onclick叉);
         // RemoveListener matches by delegate equality, so each handler detaches the listener it
         // added after it runs once. A button that is never clicked keeps its listener until the
         // panel opens again.
-        void Onclick3()
+        void Onclick叉()
         {
             叉監聽();
-            彈跳叉.onClick.RemoveListener(Onclick3);
+            彈跳叉.onClick.RemoveListener(Onclick叉);
         }
 
-        彈跳是.onClick.AddListener(Onclick1);
-        void Onclick1()
+        彈跳是.onClick.AddListener(Onclick是);
+        void Onclick是()
         {
             是監聽();
-            彈跳是.onClick.RemoveListener(Onclick1);
+            彈跳是.onClick.RemoveListener(Onclick是);
         }
 
-        彈跳否.onClick.AddListener(Onclick2);
-        void Onclick2()
+        彈跳否.onClick.AddListener(Onclick否);
+        void Onclick否()
         {
             否監聽();
-            彈跳否.onClick.RemoveListener(Onclick2);
+            彈跳否.onClick.RemoveListener(Onclick否);
         }
     }
 
