@@ -13,11 +13,11 @@ public class SQL_CommString : MonoBehaviour
     }
     public static void SQL_連線字串_圖片_SQL(string ser)
     {
-        SQL_Module.ConString1 = "server=203.0.113.10,4567;database="+ ser + ";uid=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD;Connect Timeout=5";
+        SQL_Module.ConString圖 = "server=203.0.113.10,4567;database="+ ser + ";uid=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD;Connect Timeout=5";
     }
     public static void SQL_連線字串_錄音_SQL(string ser)
     {
-        SQL_Module.ConString2 = "server=203.0.113.10,4567;database=" + ser + ";uid=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD;Connect Timeout=5";
+        SQL_Module.ConString音 = "server=203.0.113.10,4567;database=" + ser + ";uid=YOUR_DB_USER;pwd=YOUR_DB_PASSWORD;Connect Timeout=5";
     }
     //-------------------------------------------------------
     #endregion

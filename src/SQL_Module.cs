@@ -11,8 +11,8 @@ public class SQL_Module : MonoBehaviour
     public static SqlDataReader dr;
     public static SqlDataAdapter da;
     public static string ConString;
-    public static string ConString1;
-    public static string ConString2;
+    public static string ConString圖;
+    public static string ConString音;
     public static string SQL1;
     public static bool T_SQL;
     //-----------------           SQL各種函數             ---------------------
@@ -61,13 +61,13 @@ public class SQL_Module : MonoBehaviour
             conn.Close();
             if (conn.State == System.Data.ConnectionState.Closed)
             {
-                conn = new SqlConnection(ConString1);
+                conn = new SqlConnection(ConString圖);
                 conn.Open();
             }
         }
         catch
         {
-            conn = new SqlConnection(ConString1);
+            conn = new SqlConnection(ConString圖);
             conn.Open();
         }
     }
@@ -78,13 +78,13 @@ public class SQL_Module : MonoBehaviour
             conn.Close();
             if (conn.State == System.Data.ConnectionState.Closed)
             {
-                conn = new SqlConnection(ConString2);
+                conn = new SqlConnection(ConString音);
                 conn.Open();
             }
         }
         catch
         {
-            conn = new SqlConnection(ConString2);
+            conn = new SqlConnection(ConString音);
             conn.Open();
         }
     }

@@ -6,7 +6,7 @@ public class SQL_game_sys : MonoBehaviour
 {
     private static SqlParameter 參數(string 名稱, string 值)
     {
-        return new SqlParameter(名稱, (object)值 ?? string.Empty);
+        return new SqlParameter(名稱, 值 ?? string.Empty);
     }
 
     //使用者
@@ -87,7 +87,7 @@ public class SQL_game_sys : MonoBehaviour
     {
         SQL_Module.ConnOpen_SQL圖();
         SQL_Module.SQL1 = "SELECT  圖片流水號, 圖片, 控制表單號  FROM  圖片資料庫  WHERE  (控制表單號 LIKE @單號)";
-        SQL_Module.CmdSet_For_DGV(SQL_Module.ConString1, 參數("@單號", 單號));
+        SQL_Module.CmdSet_For_DGV(SQL_Module.ConString圖, 參數("@單號", 單號));
     }
     public static void SQL_讀取錄音(string 單號)
     {
