@@ -653,7 +653,7 @@ public class login : MonoBehaviour
     {
         編輯頁1.SetActive(false);
         編輯頁2.SetActive(true);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "是否要登出?";
+        編輯文字.text = "是否要登出?";
         編輯判斷 = "登出";
     }
 
@@ -661,7 +661,7 @@ public class login : MonoBehaviour
     {
         編輯頁1.SetActive(false);
         編輯頁2.SetActive(true);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "是否要刪除?";
+        編輯文字.text = "是否要刪除?";
         編輯判斷 = "刪除";
     }
     private void 查詢暱稱()
@@ -715,7 +715,7 @@ public class login : MonoBehaviour
     {
         編輯頁1.SetActive(false);
         編輯頁2.SetActive(true);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "是否要修改?";
+        編輯文字.text = "是否要修改?";
         編輯判斷 = "修改";
     }
 
@@ -730,7 +730,7 @@ public class login : MonoBehaviour
     {
         編輯頁1.SetActive(false);
         編輯頁2.SetActive(true);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "是否要綁定ID?";
+        編輯文字.text = "是否要綁定ID?";
         編輯判斷 = "ID綁定";
     }
 
@@ -743,7 +743,7 @@ public class login : MonoBehaviour
             查詢暱稱();
             編輯頁1.SetActive(true);
             編輯頁2.SetActive(false);
-            編輯文字.GetComponent<TextMeshProUGUI>().text = "";
+            編輯文字.text = "";
             編輯判斷 = "";
             讀取面板.SetActive(false);
         }
@@ -799,7 +799,7 @@ public class login : MonoBehaviour
             }
             編輯頁1.SetActive(true);
             編輯頁2.SetActive(false);
-            編輯文字.GetComponent<TextMeshProUGUI>().text = "";
+            編輯文字.text = "";
             編輯判斷 = "";
             查詢暱稱();
         }
@@ -824,7 +824,7 @@ public class login : MonoBehaviour
         {
             輸入1.SetActive(false);
             輸入2.SetActive(true);
-            輸入問題.GetComponent<TextMeshProUGUI>().text = "輸入資訊皆不能為空白";
+            輸入問題.text = "輸入資訊皆不能為空白";
         }
     }
 
@@ -859,7 +859,7 @@ public class login : MonoBehaviour
     {
         編輯頁1.SetActive(true);
         編輯頁2.SetActive(false);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "";
+        編輯文字.text = "";
         編輯判斷 = "";
     }
 
@@ -870,7 +870,7 @@ public class login : MonoBehaviour
         編輯頁1.SetActive(true);
         編輯頁2.SetActive(false);
         主畫面.SetActive(false);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "";
+        編輯文字.text = "";
         編輯判斷 = "";
         編輯_pl.SetActive(true);
         新增_pl.SetActive(false);
@@ -880,7 +880,7 @@ public class login : MonoBehaviour
     public void 回主畫面()
     {
         編輯頁.SetActive(false);
-        編輯文字.GetComponent<TextMeshProUGUI>().text = "";
+        編輯文字.text = "";
         編輯判斷 = "";
         貼文面.SetActive(false);
         主畫面.SetActive(true);
