@@ -245,20 +245,9 @@ public class 錄音測試 : MonoBehaviour
             }
             else
             {
-                // A cancelled pick gives the reservation back: the add icon is restored, what follows
-                // the slot (the next slot, or the text field at full count) is hidden and the count is
-                // decremented.
-                照片欄新增Array[照片欄數量 - 1].SetActive(true);
-                照片欄刪除Array[照片欄數量 - 1].SetActive(false);
-                if (照片欄數量 == 照片欄Array.Length)
-                {
-                    文字欄.SetActive(false);
-                }
-                else
-                {
-                    照片欄Array[照片欄數量].SetActive(false);
-                }
-                照片欄數量--;
+                // A cancelled pick gives the reserved, still empty slot back through 欄位刪除, as a
+                // failed load does.
+                欄位刪除(照片欄數量 - 1);
                 主頁.SetActive(true);
                 返回紐.SetActive(true);
             }
